@@ -1,0 +1,30 @@
+using System.Linq;
+using System.Security;
+using System.Xml;
+
+namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Extensions
+{
+    public static class StringExtensions
+    {
+        /// <summary>
+        /// Removes all characters that are not valid XML. 
+        /// </summary>
+        /// <remarks>
+        /// Reference: https://stackoverflow.com/questions/397250/unicode-regex-invalid-xml-characters. Similar method used by Sitecore.
+        /// </remarks>
+        public static string RemoveInvalidXmlChars(this string str)
+        {
+            // Null or empty input is returned as is.
+            if (string.IsNullOrEmpty(str))
+                return str;
+
+            // Characters XML cannot hold are dropped first. The rest are then escaped (&, <, >,
+            // quotes), so the result can sit in XML text or attributes.
+            return SecurityElement.Escape(
+                new string(
+                    str.Where(XmlConvert.IsXmlChar).ToArray()
+                )
+            );
+        }
+    }
+}
