@@ -18,9 +18,8 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Extensions
             if (string.IsNullOrEmpty(str))
                 return str;
 
-            // Characters XML cannot hold are dropped first. The rest are then escaped (&, <, >,
-            // quotes), so the result can sit in XML text or attributes.
-            return SecurityElement.Escape(
+            // Characters XML cannot hold are dropped; the callers escape the rest.
+            return (
                 new string(
                     str.Where(XmlConvert.IsXmlChar).ToArray()
                 )

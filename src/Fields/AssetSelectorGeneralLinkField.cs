@@ -44,11 +44,11 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Fields
             switch (message.Name)
             {
                 case "alteza:link:insertdamlink":
-                    Context.ClientPage.Start(this, "SelectSingleFile");
+                    Sitecore.Context.ClientPage.Start(this, "SelectSingleFile");
                     break;
 
                 case "alteza:link:externallink":
-                    Context.ClientPage.Start(this, "InsertExternalLink");
+                    Sitecore.Context.ClientPage.Start(this, "InsertExternalLink");
                     break;
             }
         }
@@ -77,7 +77,7 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Fields
                 { "height", "425" }
             };
 
-            Context.ClientPage.Start(this, "InsertLinkOverride", parameters);
+            Sitecore.Context.ClientPage.Start(this, "InsertLinkOverride", parameters);
         }
 
 

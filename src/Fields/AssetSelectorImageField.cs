@@ -53,25 +53,25 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Fields
             switch (message.Name)
             {
                 case "alteza:image:selectsingleasset":
-                    Context.ClientPage.Start(this, "SelectSingleAsset");
+                    Sitecore.Context.ClientPage.Start(this, "SelectSingleAsset");
                     break;
                 case "alteza:image:selectmultiasset":
-                    Context.ClientPage.Start(this, "SelectMultiAsset");
+                    Sitecore.Context.ClientPage.Start(this, "SelectMultiAsset");
                     break;
                 case "alteza:image:clearasset":
-                    Context.ClientPage.Start(this, "ClearAsset", args);
+                    Sitecore.Context.ClientPage.Start(this, "ClearAsset", args);
                     break;
                 case "alteza:image:moveright":
-                    Context.ClientPage.Start(this, "MoveAssetRight", args);
+                    Sitecore.Context.ClientPage.Start(this, "MoveAssetRight", args);
                     break;
                 case "alteza:image:moveleft":
-                    Context.ClientPage.Start(this, "MoveAssetLeft", args);
+                    Sitecore.Context.ClientPage.Start(this, "MoveAssetLeft", args);
                     break;
                 case "alteza:image:clear":
-                    Context.ClientPage.Start(this, "Clear");
+                    Sitecore.Context.ClientPage.Start(this, "Clear");
                     break;
                 case "alteza:image:properties":
-                    Context.ClientPage.Start(this, "ShowPropertiesOverride");
+                    Sitecore.Context.ClientPage.Start(this, "ShowPropertiesOverride");
                     break;
                 default:
                     // Any other named message for this control empties the value, marking the
@@ -137,9 +137,9 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Fields
             // The result is stored as returned by the dialog, wrapped in CDATA, and only when it
             // differs from the current value, so cancelling or reselecting the same set leaves the
             // item unmodified.
-            if (args.HasResult && !Value.Equals(args.Result))
+            var xmlValue = $"<asset><![CDATA[{args.Result}]]></asset>";
+            if (args.HasResult && !Value.Equals(xmlValue))
             {
-                var xmlValue = $"<asset><![CDATA[{args.Result}]]></asset>";
                 SetValue(xmlValue);
                 SetModified();
             }
