@@ -102,6 +102,7 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Tests
             Assert.Contains("SendMessage contenteditor:save", output);
             Assert.Equal(Asset(Json), Line(output, "value: "));
             Assert.Equal("/AssetSelector/AssetSelector.aspx?mode=Image&types=image", Line(Run(Single, "", "message", "alteza:image:selectsingleasset(id=F1)"), "ShowModalDialog "));
+            Assert.Equal(Asset(Json), Line(Run(Multi, "<asset></asset>", "message", "alteza:image:selectmultiasset(id=F1)", Json), "value: "));
         }
 
         [Fact]
@@ -132,7 +133,10 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Tests
         public void J5_ClearAndOtherMessagesEmptyTheFieldOnlyForThisControl()
         {
             Assert.Equal("", Line(Run(Multi, Asset(Json), "message", "alteza:image:clear(id=F1)"), "value: "));
-            Assert.Equal("", Line(Run(Multi, Asset(Json), "message", "contentimage:open(id=F1)"), "value: "));
+            Assert.Equal("", Line(Run(Multi, Asset(Json), "message", "alteza:image:other(id=F1)"), "value: "));
+            var output = Run(Single, $"<image mediaid=\"{MediaId}\" />", "message", "contentimage:refresh(id=F1)");
+            Assert.Equal($"<image mediaid=\"{MediaId}\" />", Line(output, "value: "));
+            Assert.DoesNotContain("SendMessage", output);
             Assert.Equal(Asset(Json), Line(Run(Multi, Asset(Json), "message", "alteza:image:clear(id=F2)"), "value: "));
         }
 
@@ -218,6 +222,7 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Tests
             Assert.Equal("/AssetSelector/AssetSelector.aspx?mode=Image&types=image", Line(output, "ShowModalDialog "));
             Assert.StartsWith("<div class=\"alteza-dam-image alteza-dam-singleasset \">", Line(output, "SetAttribute scHtmlValue.value = "));
             Assert.DoesNotContain("ShowModalDialog", Run(Single, "", "command", "alteza:selectdamimagesingleasset(itemid={A1000000-0000-4000-8000-000000000009})"));
+            Assert.Contains("ShowModalDialog", Run(Single, "<asset></asset>", "command", "alteza:selectdamimagesingleasset()"));
         }
 
         [Fact]
@@ -250,6 +255,15 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Tests
             Assert.Equal("<img src=\"https://dam.example/a1.jpg?width=300&amp;height=200&amp;crop=true\" />", Line(Run(Single, Asset(Selection("a1")), "render", "w=300&height=200&crop=1"), "renderField: "));
             Assert.Equal("<img src=\"https://dam.example/a1.jpg\" /><img src=\"https://dam.example/b2.jpg\" /><img src=\"https://dam.example/c3.jpg\" />", Line(Run(Multi, Asset(Json), "render", ""), "renderField: "));
             Assert.Equal("<a href=\"https://dam.example/a1.jpg\" title=\"About a1\">Name a1</a>", Line(Run("hdisgenerallinksearch", Link(Json), "render", ""), "renderField: "));
+        }
+
+        [Fact]
+        public void J12_EmptyOrSeveralAssetsRenderWithoutFailing()
+        {
+            Assert.Equal("", Line(Run(Multi, "<asset></asset>", "render", ""), "renderField: "));
+            Assert.Equal("<img src=\"\" />", Line(Run(Single, "<asset></asset>", "render", ""), "renderField: "));
+            Assert.Equal("<img src=\"\" />", Line(Run(Single, Asset(Selection()), "render", "w=300"), "renderField: "));
+            Assert.Equal("<img src=\"https://dam.example/a1.jpg\" />", Line(Run(Single, Asset(Json), "render", ""), "renderField: "));
         }
 
         [Fact]

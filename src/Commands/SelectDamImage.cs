@@ -108,7 +108,7 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Commands
             {
                
                 var value = content.Xml.InnerText;
-                assetSelection = JsonConvert.DeserializeObject<AssetSelection>(value);
+                assetSelection = JsonConvert.DeserializeObject<AssetSelection>(value) ?? new AssetSelection();
                 // For example, assets with Ids a1 and b2 give "a1,b2".
                 id = string.Join(",", assetSelection.Assets.Select(x => x.Id));
             }

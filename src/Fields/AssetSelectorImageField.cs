@@ -74,8 +74,10 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Fields
                     Sitecore.Context.ClientPage.Start(this, "ShowPropertiesOverride");
                     break;
                 default:
-                    // Any other named message for this control empties the value, marking the
-                    // field modified only when there was something to clear.
+                    // Any other named message of this field's own for this control empties the value,
+                    // marking the field modified only when there was something to clear; the base's
+                    // messages (browse, edit, refresh) are left to the base.
+                    if (!message.Name.StartsWith("alteza:image:")) break;
                     if (Value.Length > 0)
                     {
                         SetModified();
@@ -111,7 +113,7 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Fields
             if (XmlValue?.Xml?.DocumentElement?.Name == "asset")
             {
                 var xml = XmlValue.Xml.InnerText;
-                var selection = JsonConvert.DeserializeObject<AssetSelection>(xml);
+                var selection = JsonConvert.DeserializeObject<AssetSelection>(xml) ?? new AssetSelection();
                 existing = string.Join(",", selection.Assets.Select(x => x.Id));
             }
 

@@ -29,10 +29,10 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Fields.Renderers
         protected AssetSelection GetAssetSelection()
         {
             // The field stores XML under a "root" element, and its inner text carries the JSON
-            // selection.
+            // selection; missing or empty text gives an empty selection.
             var value = new XmlValue(FieldValue, "root");
             var json = value.Xml?.InnerText;
-            return JsonConvert.DeserializeObject<AssetSelection>(json);
+            return JsonConvert.DeserializeObject<AssetSelection>(json ?? string.Empty) ?? new AssetSelection();
         }
     }
 }

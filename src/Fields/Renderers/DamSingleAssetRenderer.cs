@@ -14,16 +14,18 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Fields.Renderers
     public class DamSingleAssetRenderer : ImageRenderer, IAssetRenderer
     {
         /// <summary>
-        /// Builds the URL of the selection's one asset, then adds width, height and crop query
-        /// parameters taken from the rendering parameters.
+        /// Builds the URL of the selection's first asset, then adds width, height and crop query
+        /// parameters taken from the rendering parameters; with no asset the source is empty.
         /// </summary>
         protected override string GetSource()
         {
             var value = new XmlValue(FieldValue, "root");
             var json = value.Xml?.InnerText;
-            var assetSelection = JsonConvert.DeserializeObject<AssetSelection>(json);
+            var assetSelection = JsonConvert.DeserializeObject<AssetSelection>(json ?? string.Empty);
             
-            var urlString = new UrlString(assetSelection.Assets.SingleOrDefault().Url);
+            var asset = assetSelection?.Assets.FirstOrDefault();
+            if (asset == null) return string.Empty;
+            var urlString = new UrlString(asset.Url);
 
             // The long or short key is accepted, and the first one present wins. A missing or
             // non-numeric value gives 0, which adds nothing. For example, w=300 appends width=300.
