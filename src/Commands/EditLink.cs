@@ -22,13 +22,13 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Commands
             if (field.TypeKey == "hdisgenerallink" && args.IsPostBack && args.HasResult)
             {
                 var value = new XmlValue(field.Value, "link");
-                var innerXml = value.Xml.InnerText;
+                var innerText = value.Xml.InnerText;
 
-                if (!string.IsNullOrEmpty(innerXml))
+                if (!string.IsNullOrEmpty(innerText))
                 {
                     // Expects the dialog to return a self-closing link element. Turning "/>" into
                     // an explicit closing tag carries the stored text over.
-                    args.Result = args.Result.Replace("/>", "><![CDATA[" + innerXml + "]]></link>");
+                    args.Result = args.Result.Replace("/>", "><![CDATA[" + innerText + "]]></link>");
                 }
             }
 

@@ -51,8 +51,8 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Commands
         {
             Assert.ArgumentNotNull(context, "context");            
             WebEditCommand.ExplodeParameters(context);
-            string str = WebUtil.GetFormValue("scPlainValue");
-            context.Parameters.Add("fieldValue", str);
+            string fieldValue = WebUtil.GetFormValue("scPlainValue");
+            context.Parameters.Add("fieldValue", fieldValue);
             // Runs Run as a Sheer client pipeline, so it can pause for the dialog and resume on
             // postback.
             Context.ClientPage.Start(this, "Run", context.Parameters);
@@ -83,7 +83,7 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Commands
         protected void SelectAsset(ClientPipelineArgs args, AssetSelectorMode mode)
         {
             AssetSelection assetSelection;
-            string id;
+            string preselectedAssets;
 
             // Run is entered twice: first to open the dialog, then on postback with the dialog's
             // result.
@@ -107,18 +107,18 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Commands
             if (content?.Xml?.DocumentElement?.Name == "asset")
             {
                
-                var value = content.Xml.InnerText;
-                assetSelection = JsonConvert.DeserializeObject<AssetSelection>(value) ?? new AssetSelection();
+                var json = content.Xml.InnerText;
+                assetSelection = JsonConvert.DeserializeObject<AssetSelection>(json) ?? new AssetSelection();
                 // For example, assets with Ids a1 and b2 give "a1,b2".
-                id = string.Join(",", assetSelection.Assets.Select(x => x.Id));
+                preselectedAssets = string.Join(",", assetSelection.Assets.Select(x => x.Id));
             }
             else
             {
-                id = null;
+                preselectedAssets = null;
             }
 
             var url = UIUtil.GetUri("/AssetSelector/AssetSelector.aspx");
-            url += ConfigurationService.Configuration.GetCompactViewParameters(null, "image", mode.ToString(), id, Field?.ID.ToString());
+            url += ConfigurationService.Configuration.GetCompactViewParameters(null, "image", mode.ToString(), preselectedAssets, Field?.ID.ToString());
             SheerResponse.ShowModalDialog(new ModalDialogOptions(url) {
                     Header = "Asset Selector",
                     Width = "1250",
@@ -142,15 +142,15 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Commands
         {
             // Expects the stored form <asset><![CDATA[json]]></asset>.
             var xml = new XmlValue(fieldValue, "root");
-            var value = xml?.Xml?.InnerText;
-            var assetSelection = JsonConvert.DeserializeObject<AssetSelection>(value);
-            var imageSizeIndex = "singleasset";
+            var json = xml?.Xml?.InnerText;
+            var assetSelection = JsonConvert.DeserializeObject<AssetSelection>(json);
+            var assetCountClass = "singleasset";
             // More than one asset uses the multiasset class. One or none stays singleasset.
             if (assetSelection.Assets.Count > 1)
             {
-                imageSizeIndex = "multiasset";
+                assetCountClass = "multiasset";
             }
-            var result = $"<div class=\"alteza-dam-image alteza-dam-{imageSizeIndex} {HttpUtility.HtmlEncode(className)}\">";
+            var result = $"<div class=\"alteza-dam-image alteza-dam-{assetCountClass} {HttpUtility.HtmlEncode(className)}\">";
 
             foreach (var asset in assetSelection.Assets)
             {

@@ -51,8 +51,8 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Commands
         {
             Assert.ArgumentNotNull(context, "context");
             // Unlike the image command, this one does not call ExplodeParameters.
-            string str = WebUtil.GetFormValue("scPlainValue");
-            context.Parameters.Add("fieldValue", str);
+            string fieldValue = WebUtil.GetFormValue("scPlainValue");
+            context.Parameters.Add("fieldValue", fieldValue);
             Context.ClientPage.Start(this, "Run", context.Parameters);
         }
 
@@ -81,16 +81,16 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Commands
                     args.Result = ProcessAssetSelectorResult(args.Result);
 
                     RenderFieldResult renderFieldResult = this.RenderLink(args);
-                    string str = ((object)renderFieldResult).ToString();
+                    string html = ((object)renderFieldResult).ToString();
                     // An empty render falls back to the default link text, so the editor still
                     // shows something.
-                    SheerResponse.SetAttribute("scHtmlValue", "value", string.IsNullOrEmpty(str) ? WebEditLinkCommand.GetDefaultText() : str);
+                    SheerResponse.SetAttribute("scHtmlValue", "value", string.IsNullOrEmpty(html) ? WebEditLinkCommand.GetDefaultText() : html);
                     SheerResponse.SetAttribute("scPlainValue", "value", args.Result);
                     ScriptInvokationBuilder invokationBuilder = new ScriptInvokationBuilder("scSetHtmlValue");
                     invokationBuilder.AddString(args?.Parameters["controlid"], Array.Empty<object>());
                     // Passes an extra "true" when the markup has tags but no text, for example an
                     // image-only link.
-                    if (!string.IsNullOrEmpty(str) && string.IsNullOrEmpty(StringUtil.RemoveTags(str)))
+                    if (!string.IsNullOrEmpty(html) && string.IsNullOrEmpty(StringUtil.RemoveTags(html)))
                         invokationBuilder.Add("true");
                     SheerResponse.Eval(((object)invokationBuilder).ToString());
                 }
@@ -136,26 +136,26 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Commands
         private RenderFieldResult RenderLink(ClientPipelineArgs args)
         {
             Assert.ArgumentNotNull((object)args, nameof(args));
-            string str1 = args.Parameters["itemid"];
-            string str2 = args.Parameters["language"];
-            string str3 = args.Parameters["version"];
-            string str4 = args.Parameters["fieldid"];
+            string itemId = args.Parameters["itemid"];
+            string language = args.Parameters["language"];
+            string version = args.Parameters["version"];
+            string fieldId = args.Parameters["fieldid"];
             // Reloads the item in the posted language and version, so the render matches the
             // edited version.
-            Item obj = Context.ContentDatabase.GetItem(ID.Parse(str1), Language.Parse(str2), Sitecore.Data.Version.Parse(str3));
-            if (obj == null)
+            Item item = Context.ContentDatabase.GetItem(ID.Parse(itemId), Language.Parse(language), Sitecore.Data.Version.Parse(version));
+            if (item == null)
             {
                 SheerResponse.Alert("The item was not found.\n\nIt may have been deleted by another user.", new string[0]);
                 return new RenderFieldResult();
             }
-            Field field = obj.Fields[ID.Parse(str4)];
+            Field field = item.Fields[ID.Parse(fieldId)];
             using (FieldRenderer fieldRenderer = new FieldRenderer())
             {
                 string queryString = args.Parameters["webeditparams"];
                 SafeDictionary<string> parameters = new SafeDictionary<string>();
                 if (!string.IsNullOrEmpty(queryString))
                     parameters = this.ParseParameters(queryString);
-                fieldRenderer.Item = obj;
+                fieldRenderer.Item = item;
                 fieldRenderer.FieldName = field.Name;
                 ((WebControl)fieldRenderer).Parameters = WebUtil.BuildQueryString(parameters, false);
                 // Renders the new value, not the stored one. Web editing is off so no editor

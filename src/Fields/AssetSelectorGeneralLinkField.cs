@@ -95,10 +95,10 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Fields
             {
                 var wrapper = new XmlValue(args.Result, "link");
                 var currentWrapper = new XmlValue(currentValue, "link");
-                var innerTextWrapper = currentWrapper.Xml.InnerText;
+                var currentInnerText = currentWrapper.Xml.InnerText;
 
                 var result = wrapper.ToString()
-                    .Replace("/>", $"><![CDATA[{EscapeCData(innerTextWrapper)}]]></link>");
+                    .Replace("/>", $"><![CDATA[{EscapeCData(currentInnerText)}]]></link>");
 
                 this.SetValue(result);
                 this.SetModified();

@@ -96,11 +96,11 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Fields
             {
                 var wrapper = new XmlValue(args.Result, "link");
                 var currentWrapper = new XmlValue(currentValue, "link");
-                var innerTextWrapper = currentWrapper.Xml.InnerText;
+                var currentInnerText = currentWrapper.Xml.InnerText;
 
                 // EscapeCData splits any "]]>" so the text cannot end the CDATA section early.
                 var result = wrapper.ToString()
-                    .Replace("/>", $"><![CDATA[{EscapeCData(innerTextWrapper)}]]></link>");
+                    .Replace("/>", $"><![CDATA[{EscapeCData(currentInnerText)}]]></link>");
 
                 this.SetValue(result);
                 this.SetModified();

@@ -112,8 +112,8 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Fields
             // give "a1,b2"; a plain image value sends null.
             if (XmlValue?.Xml?.DocumentElement?.Name == "asset")
             {
-                var xml = XmlValue.Xml.InnerText;
-                var selection = JsonConvert.DeserializeObject<AssetSelection>(xml) ?? new AssetSelection();
+                var json = XmlValue.Xml.InnerText;
+                var selection = JsonConvert.DeserializeObject<AssetSelection>(json) ?? new AssetSelection();
                 existing = string.Join(",", selection.Assets.Select(x => x.Id));
             }
 
@@ -154,8 +154,8 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Fields
             // The id arrives with surrounding newlines from the message; they are stripped so the
             // match against Assets ids is exact.
             var removeId = args.Message?.Trim('\n').Trim('\n');
-            var xml = XmlValue.Xml.InnerText;
-            var assetSelection = JsonConvert.DeserializeObject<AssetSelection>(xml);
+            var json = XmlValue.Xml.InnerText;
+            var assetSelection = JsonConvert.DeserializeObject<AssetSelection>(json);
             // Only the first asset with a matching id is removed, so duplicate ids are removed one
             // per click.
             var asset = assetSelection.Assets.FirstOrDefault(x => x.Id.Equals(removeId));
@@ -207,19 +207,19 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Fields
                 return;
             }
 
-            var xml = XmlValue.Xml.InnerText;
-            var assetSelection = JsonConvert.DeserializeObject<AssetSelection>(xml);
+            var json = XmlValue.Xml.InnerText;
+            var assetSelection = JsonConvert.DeserializeObject<AssetSelection>(json);
             
             output.Write("<div id=\"" + ID + "_pane\" class=\"scContentControlImagePane\" style=\"border-top: 1px solid #ccc\">");
             output.Write("<div class=\"scContentControlImageImage\" style=\"text-align:left\">");
 
-            var imageDisplay = "display:inline-block; position: relative; margin-right: 10px";
-            var closeMarkup = "position: absolute; right: 5px; top: 5px; background: #fff; border: 1px solid #000; text-decoration: none; box-shadow: 2px 2px 2px rgba(0,0,0,0.5); border-radius: 5px";
-            var arrowMarkup = "position: absolute; bottom: 8px; background: #fff; border: 1px solid #000; text-decoration: none; font-size: 16px; padding: 0 3px; box-shadow: 2px 2px 2px rgba(0,0,0,0.5); border-radius: 5px";
+            var imageStyle = "display:inline-block; position: relative; margin-right: 10px";
+            var closeStyle = "position: absolute; right: 5px; top: 5px; background: #fff; border: 1px solid #000; text-decoration: none; box-shadow: 2px 2px 2px rgba(0,0,0,0.5); border-radius: 5px";
+            var arrowStyle = "position: absolute; bottom: 8px; background: #fff; border: 1px solid #000; text-decoration: none; font-size: 16px; padding: 0 3px; box-shadow: 2px 2px 2px rgba(0,0,0,0.5); border-radius: 5px";
             var index = 0;
             foreach (var asset in assetSelection.Assets)
             {
-                output.Write("<div style=\"" + imageDisplay + "\">");
+                output.Write("<div style=\"" + imageStyle + "\">");
                 if (asset != null)
                 {
                     output.Write("<img src=\"" + HttpUtility.HtmlAttributeEncode(asset.Url) + "\" height=\"160\" />");
@@ -235,17 +235,17 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Fields
                 {
                     // Asset ids go into a JavaScript string inside an HTML attribute, so they are
                     // encoded for both contexts.
-                    output.Write("<a href=\"#\" style=\"" + closeMarkup + "\" onclick=\"javascript:return scForm.postEvent(this,event,'alteza:image:clearasset(id=" + ID + ",asset=" + EncodeMessageArgument(asset.Id) + ")')\">&#10060;</a>");
+                    output.Write("<a href=\"#\" style=\"" + closeStyle + "\" onclick=\"javascript:return scForm.postEvent(this,event,'alteza:image:clearasset(id=" + ID + ",asset=" + EncodeMessageArgument(asset.Id) + ")')\">&#10060;</a>");
                 }
                 if (assetSelection.Assets.Count > 1)
                 {
                     if (index <= (assetSelection.Assets.Count - 2))
                     {
-                        output.Write("<a href=\"#\" style=\"" + arrowMarkup + "; right: 5px\" onclick=\"javascript:return scForm.postEvent(this,event,'alteza:image:moveright(id=" + ID + ",asset=" + EncodeMessageArgument(asset.Id) + ")')\">&#129094;</a>");
+                        output.Write("<a href=\"#\" style=\"" + arrowStyle + "; right: 5px\" onclick=\"javascript:return scForm.postEvent(this,event,'alteza:image:moveright(id=" + ID + ",asset=" + EncodeMessageArgument(asset.Id) + ")')\">&#129094;</a>");
                     }
                     if (index > 0)
                     {
-                        output.Write("<a href=\"#\" style=\"" + arrowMarkup + "; left: 5px\" onclick=\"javascript:return scForm.postEvent(this,event,'alteza:image:moveleft(id=" + ID + ",asset=" + EncodeMessageArgument(asset.Id) + ")')\">&#129092;</a>");
+                        output.Write("<a href=\"#\" style=\"" + arrowStyle + "; left: 5px\" onclick=\"javascript:return scForm.postEvent(this,event,'alteza:image:moveleft(id=" + ID + ",asset=" + EncodeMessageArgument(asset.Id) + ")')\">&#129092;</a>");
                     }
                 }
                 output.Write("</div>");
@@ -273,8 +273,8 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Fields
             if (XmlValue?.Xml?.DocumentElement?.Name != "asset") return;
 
             var moveId = args.Message?.Trim('\n').Trim('\n');
-            var xml = XmlValue.Xml.InnerText;
-            var assetSelection = JsonConvert.DeserializeObject<AssetSelection>(xml);
+            var json = XmlValue.Xml.InnerText;
+            var assetSelection = JsonConvert.DeserializeObject<AssetSelection>(json);
             // Swaps the asset with its neighbour: after RemoveAt, inserting at idx + 1 or idx - 1
             // moves it one place. With [A,B,C], moving B right gives [A,C,B].
             var idx = assetSelection.Assets.FindIndex(x => x.Id.Equals(moveId));

@@ -59,12 +59,12 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Fields
             MediaUrlBuilderOptions thumbnailOptions = MediaUrlBuilderOptions.GetThumbnailOptions(mediaItem);
             // A missing or non-numeric Height counts as 128, and taller images are capped at 128
             // to match the frame height.
-            if (!int.TryParse(mediaItem.InnerItem["Height"], out int result))
+            if (!int.TryParse(mediaItem.InnerItem["Height"], out int height))
             {
-                result = 128;
+                height = 128;
             }
 
-            thumbnailOptions.Height = Math.Min(128, result);
+            thumbnailOptions.Height = Math.Min(128, height);
             thumbnailOptions.MaxWidth = 640;
             thumbnailOptions.UseDefaultIcon = true;
 
@@ -100,36 +100,36 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Fields
                 Sitecore.Globalization.Translate.Text("This image is selected from the Sitecore Media Library.") +
                 "</div>");
             stringBuilder.Append("<div style=\"padding:2px 0px 0px 0px\">");
-            string innerText = item["Dimensions"];
-            string attribute = HttpUtility.HtmlEncode(this.XmlValue.GetAttribute("width"));
-            string attribute2 = HttpUtility.HtmlEncode(this.XmlValue.GetAttribute("height"));
+            string dimensions = item["Dimensions"];
+            string width = HttpUtility.HtmlEncode(this.XmlValue.GetAttribute("width"));
+            string height = HttpUtility.HtmlEncode(this.XmlValue.GetAttribute("height"));
             // Shows the overridden size beside the original when either width or height is set.
-            if (!string.IsNullOrEmpty(attribute) || !string.IsNullOrEmpty(attribute2))
+            if (!string.IsNullOrEmpty(width) || !string.IsNullOrEmpty(height))
             {
-                stringBuilder.Append(Sitecore.Globalization.Translate.Text("Dimensions: {0} x {1} (Original: {2})", attribute, attribute2, innerText));
+                stringBuilder.Append(Sitecore.Globalization.Translate.Text("Dimensions: {0} x {1} (Original: {2})", width, height, dimensions));
             }
             else
             {
-                stringBuilder.Append(Sitecore.Globalization.Translate.Text("Dimensions: {0}", innerText));
+                stringBuilder.Append(Sitecore.Globalization.Translate.Text("Dimensions: {0}", dimensions));
             }
 
             stringBuilder.Append("</div>");
             stringBuilder.Append("<div style=\"padding:2px 0px 0px 0px\">");
-            string innerText2 = HttpUtility.HtmlEncode(item["Alt"]);
-            string attribute3 = HttpUtility.HtmlEncode(this.XmlValue.GetAttribute("alt"));
+            string defaultAlt = HttpUtility.HtmlEncode(item["Alt"]);
+            string alt = HttpUtility.HtmlEncode(this.XmlValue.GetAttribute("alt"));
             // Alt set on the field and on the media item show both, either one alone shows that
             // one, and neither gives a warning.
-            if (!string.IsNullOrEmpty(attribute3) && !string.IsNullOrEmpty(innerText2))
+            if (!string.IsNullOrEmpty(alt) && !string.IsNullOrEmpty(defaultAlt))
             {
-                stringBuilder.Append(Sitecore.Globalization.Translate.Text("Alternate Text: \"{0}\" (Default Alternate Text: \"{1}\")", attribute3, innerText2));
+                stringBuilder.Append(Sitecore.Globalization.Translate.Text("Alternate Text: \"{0}\" (Default Alternate Text: \"{1}\")", alt, defaultAlt));
             }
-            else if (!string.IsNullOrEmpty(attribute3))
+            else if (!string.IsNullOrEmpty(alt))
             {
-                stringBuilder.Append(Sitecore.Globalization.Translate.Text("Alternate Text: \"{0}\"", attribute3));
+                stringBuilder.Append(Sitecore.Globalization.Translate.Text("Alternate Text: \"{0}\"", alt));
             }
-            else if (!string.IsNullOrEmpty(innerText2))
+            else if (!string.IsNullOrEmpty(defaultAlt))
             {
-                stringBuilder.Append(Sitecore.Globalization.Translate.Text("Default Alternate Text: \"{0}\"", innerText2));
+                stringBuilder.Append(Sitecore.Globalization.Translate.Text("Default Alternate Text: \"{0}\"", defaultAlt));
             }
             else
             {
