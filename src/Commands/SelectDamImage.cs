@@ -131,10 +131,9 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Commands
 
         private string RenderField(ClientPipelineArgs args)
         {
-            string output = args.Result;
             NameValueCollection fieldParameters = StringUtil.ParseNameValueCollection(args.Parameters["webeditparams"], '&', '=');
             string className = fieldParameters["class"] ?? string.Empty;
-            var renderResult = RenderImages(output, className);
+            var renderResult = RenderImages(args.Result, className);
             return renderResult.FirstPart + renderResult.LastPart;
         }  
 

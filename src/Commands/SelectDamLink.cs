@@ -81,7 +81,7 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Commands
                     args.Result = ProcessAssetSelectorResult(args.Result);
 
                     RenderFieldResult renderFieldResult = this.RenderLink(args);
-                    string html = ((object)renderFieldResult).ToString();
+                    string html = renderFieldResult.ToString();
                     // An empty render falls back to the default link text, so the editor still
                     // shows something.
                     SheerResponse.SetAttribute("scHtmlValue", "value", string.IsNullOrEmpty(html) ? WebEditLinkCommand.GetDefaultText() : html);
@@ -92,14 +92,14 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Commands
                     // image-only link.
                     if (!string.IsNullOrEmpty(html) && string.IsNullOrEmpty(StringUtil.RemoveTags(html)))
                         invokationBuilder.Add("true");
-                    SheerResponse.Eval(((object)invokationBuilder).ToString());
+                    SheerResponse.Eval(invokationBuilder.ToString());
                 }
                 return;
             }
 
             var url = UIUtil.GetUri("/AssetSelector/AssetSelector.aspx");
             // Allows images and files in single Image mode, with no preselection.
-            url += "" + this.ConfigurationService.Configuration.GetCompactViewParameters(null, "image,file", AssetSelectorMode.Image.ToString(), null, Field?.ID.ToString());
+            url += this.ConfigurationService.Configuration.GetCompactViewParameters(null, "image,file", AssetSelectorMode.Image.ToString(), null, Field?.ID.ToString());
             SheerResponse.ShowModalDialog(new ModalDialogOptions(url)
             {
                 Header = "Asset Selector",
@@ -135,7 +135,7 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Commands
         /// <param name="args">The arguments.</param>
         private RenderFieldResult RenderLink(ClientPipelineArgs args)
         {
-            Assert.ArgumentNotNull((object)args, nameof(args));
+            Assert.ArgumentNotNull(args, nameof(args));
             string itemId = args.Parameters["itemid"];
             string language = args.Parameters["language"];
             string version = args.Parameters["version"];
@@ -157,7 +157,7 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Commands
                     parameters = this.ParseParameters(queryString);
                 fieldRenderer.Item = item;
                 fieldRenderer.FieldName = field.Name;
-                ((WebControl)fieldRenderer).Parameters = WebUtil.BuildQueryString(parameters, false);
+                fieldRenderer.Parameters = WebUtil.BuildQueryString(parameters, false);
                 // Renders the new value, not the stored one. Web editing is off so no editor
                 // wrappers are added.
                 fieldRenderer.OverrideFieldValue(args.Result);
@@ -168,7 +168,7 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Commands
                     // When a site name is posted, rendering runs under that site's context. An
                     // unknown name fails the assert.
                     SiteContext siteContext = SiteContextFactory.GetSiteContext(formValue);
-                    Assert.IsNotNull((object)siteContext, "siteContext");
+                    Assert.IsNotNull(siteContext, "siteContext");
                     using (new SiteContextSwitcher(siteContext))
                         return fieldRenderer.RenderField();
                 }
@@ -193,7 +193,7 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Commands
             if (tokenPosition > -1)
             {
                 var data = queryString.Substring(tokenPosition + tokenKey.Length + 1);
-                data = parameters[tokenKey] = WebUtility.UrlEncode(data);
+                parameters[tokenKey] = WebUtility.UrlEncode(data);
             }
             else
             {

@@ -47,7 +47,7 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Fields
             // rendered for; it reaches the handlers as args.Message.
             if (!string.IsNullOrEmpty(message["asset"]))
             {
-                args.AddMessage(message["asset"] ?? string.Empty);
+                args.AddMessage(message["asset"]);
             }
 
             switch (message.Name)
@@ -153,7 +153,7 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Fields
             
             // The id arrives with surrounding newlines from the message; they are stripped so the
             // match against Assets ids is exact.
-            var removeId = args.Message?.Trim('\n').Trim('\n');
+            var removeId = args.Message?.Trim('\n');
             var json = XmlValue.Xml.InnerText;
             var assetSelection = JsonConvert.DeserializeObject<AssetSelection>(json);
             // Only the first asset with a matching id is removed, so duplicate ids are removed one
@@ -191,7 +191,7 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Fields
             {
                 // Properties of a normal image do not apply to a DAM selection, so they are shown
                 // only for plain image values.
-                SheerResponse.Alert(Translate.Text($"You cannot show properties on DAM selections."));
+                SheerResponse.Alert(Translate.Text("You cannot show properties on DAM selections."));
                 return;
             }
             ShowProperties(args);
@@ -272,7 +272,7 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Fields
 
             if (XmlValue?.Xml?.DocumentElement?.Name != "asset") return;
 
-            var moveId = args.Message?.Trim('\n').Trim('\n');
+            var moveId = args.Message?.Trim('\n');
             var json = XmlValue.Xml.InnerText;
             var assetSelection = JsonConvert.DeserializeObject<AssetSelection>(json);
             // Swaps the asset with its neighbour: after RemoveAt, inserting at idx + 1 or idx - 1

@@ -22,8 +22,7 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Fields.Renderers
                 AddAttribute(sb, "src", asset.Url);
                 sb.Append(" />");
             }
-            var result = new RenderFieldResult(sb.ToString());
-            return result;
+            return new RenderFieldResult(sb.ToString());
         }
 
         protected AssetSelection GetAssetSelection()

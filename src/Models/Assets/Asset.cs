@@ -31,9 +31,7 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Models.Assets
         /// </summary>
         public string GetResizedUrl(int? width = null, int? height = null, bool? crop = false)
         {
-            var resizedUrl = $"{Url}?width={width}&height={height}&crop={crop}";
-
-            return resizedUrl;
+            return $"{Url}?width={width}&height={height}&crop={crop}";
         }
     }
 }

@@ -10,8 +10,7 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Models.Configuration
         /// </summary>
         public string GetCompactViewParameters(string language = null, string assetType = "image,file", string mode = null, string preselectedAssets = null, string sitecoreFieldId = null)
         {
-            var queryString = $"?mode={mode}&types={assetType}";
-            return queryString;
+            return $"?mode={mode}&types={assetType}";
         }
     }
 }

@@ -11,7 +11,7 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Pipelines.Initialize
         /// </summary>
         public void Process(PipelineArgs args)
         {
-            var config = ServiceLocator.ConnectorConfigurationService;
+            _ = ServiceLocator.ConnectorConfigurationService;
         }
     }
 }
