@@ -11,13 +11,12 @@ using System.Collections.Specialized;
 
 namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Fields
 {
-    /// <summary>Defines class BucketLink.</summary>
+    /// <summary>
+    /// Link field that opens a bucket search dialog with filters built from the field source
+    /// and the item being edited.
+    /// </summary>
     public class BucketLink : Link
     {
-        /// <summary>
-        /// Link field that opens a bucket search dialog with filters built from the field source
-        /// and the item being edited.
-        /// </summary>
         private readonly BaseClient client;
         private readonly SourceFilterBuilderFactory filterBuilderFactory;
 
