@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Security;
 using System.Xml;
 
 namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Extensions
@@ -19,10 +18,8 @@ namespace Alteza.Connectors.Dam.Talleren.SitecoreXp.Extensions
                 return str;
 
             // Characters XML cannot hold are dropped; the callers escape the rest.
-            return (
-                new string(
-                    str.Where(XmlConvert.IsXmlChar).ToArray()
-                )
+            return new string(
+                str.Where(XmlConvert.IsXmlChar).ToArray()
             );
         }
     }
